@@ -125,7 +125,7 @@ namespace SimpleRegister
                     manager.AppVersion = appVersion;
 
                     // A licence that fails validation is treated the same as no licence.
-                    if (!manager.TryLoadActivatedLicense(withValidation: true))
+                    if (!manager.TryLoadActivatedLicense(localOnly: true))
                         return null;
 
                     return Snapshot(manager, appName);

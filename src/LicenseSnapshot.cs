@@ -1,4 +1,5 @@
 using System;
+using SimpleRegister.ReturnObject;
 
 namespace SimpleRegister
 {

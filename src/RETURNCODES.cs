@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-namespace SimpleRegister {
+namespace SimpleRegister.ReturnObject {
     /// <summary>
     /// Codes from 100 to 107 report success, and codes of 500 and above report failure. A member
     /// without an explicit value takes the previous value plus one, so inserting a member in the

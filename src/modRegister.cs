@@ -384,10 +384,8 @@ namespace SimpleRegister {
             // Logging adds nothing when no file is configured. AppendAllText creates the file if
             // needed, but a missing folder or a write error throws to the caller.
             if (LogEnabled) {
-                // The time part is the first 12 characters of TimeSpan text, "hh:mm:ss.fff", for
-                // example "14:03:07.123". Substring throws when the time falls on an exact second,
-                // because TimeSpan then prints only "hh:mm:ss" (8 characters).
-                System.IO.File.AppendAllText(LogFile, DateTime.Now.ToString("yyyy-MM-dd") + " " + $"{DateTime.Now.TimeOfDay}".Substring(0, 12) + " - " + text + Environment.NewLine);
+                // The time part is "HH:mm:ss.fff", for example "14:03:07.123", on exact seconds too.
+                System.IO.File.AppendAllText(LogFile, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " - " + text + Environment.NewLine);
             }
         }
     }
