@@ -311,6 +311,9 @@ namespace SimpleRegister {
                 case "Transferred":
                     returnInt = LicenseType.Transferred;
                     break;
+                case "Expired":
+                    returnInt = LicenseType.Expired;
+                    break;
                 case "Trial":
                     returnInt = LicenseType.Demo;
                     break;
@@ -382,10 +385,13 @@ namespace SimpleRegister {
         /// <param name="text">Text to write to Log File</param>
         public static void WriteLog(string text) {
             // Logging adds nothing when no file is configured. AppendAllText creates the file if
-            // needed, but a missing folder or a write error throws to the caller.
+            // needed; a missing folder or a write error loses the line and never reaches the caller.
             if (LogEnabled) {
                 // The time part is "HH:mm:ss.fff", for example "14:03:07.123", on exact seconds too.
-                System.IO.File.AppendAllText(LogFile, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " - " + text + Environment.NewLine);
+                try {
+                    System.IO.File.AppendAllText(LogFile, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " - " + text + Environment.NewLine);
+                } catch {
+                }
             }
         }
     }

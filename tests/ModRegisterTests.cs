@@ -9,10 +9,10 @@ namespace SimpleRegister.Tests
         [Fact]
         public void EveryLicenceNameMapsBackToItsLicence()
         {
-            // LicenseNumber has no name for the unlicensed states.
+            // NONE has no name of its own.
             foreach (LicenseType lic in Enum.GetValues(typeof(LicenseType)))
             {
-                if (lic > 0)
+                if (lic != LicenseType.NONE)
                     Assert.Equal(lic, modRegister.LicenseNumber(modRegister.LicenseString(lic)));
             }
             Assert.Equal(LicenseType.Professional, modRegister.LicenseNumber("Full"));

@@ -23,6 +23,14 @@ namespace SimpleRegister.Tests
         }
 
         [Fact]
+        public void ALogThatCannotBeWrittenDoesNotStopTheLicenceCheck()
+        {
+            modRegister.LogFile = Path.Combine(Temp, "missing", "register.log");
+
+            Assert.False(Manager().CheckLicenseLocal());
+        }
+
+        [Fact]
         public void LicencePathFollowsTheRegistryOverride()
         {
             Assert.Equal(Path.Combine(AppData("SRTestApp"), "sieng10.lic"), Manager().LicensePath);
