@@ -218,130 +218,129 @@ namespace SimpleRegister {
         /// null input is treated as empty, and empty or unknown text gives Invalid, never Demo.
         /// </summary>
         public static LicenseType LicenseNumber(string lic) {
-            // This initial value is always overwritten by the switch.
-            LicenseType returnInt = LicenseType.Demo; // default set
+            LicenseType license;
             switch (lic ?? "") {
                 case "Basic":
                 case "Standard":
                 case "simpleindex":
                 case "simpleindexfloat":
-                    returnInt = LicenseType.Standard;
+                    license = LicenseType.Standard;
                     break;
                 case "OCR":
                 case "ocr":
-                    returnInt = LicenseType.OCR;
+                    license = LicenseType.OCR;
                     break;
                 case "Barcode":
                 case "barcode":
-                    returnInt = LicenseType.Barcode;
+                    license = LicenseType.Barcode;
                     break;
                 // "Full" is an alternative name that is accepted for Professional.
                 case "Full":
                 case "Professional":
-                    returnInt = LicenseType.Professional;
+                    license = LicenseType.Professional;
                     break;
                 case "Add OCR":
-                    returnInt = LicenseType.AddOCR;
+                    license = LicenseType.AddOCR;
                     break;
                 case "Add Barcode":
-                    returnInt = LicenseType.AddBarcode;
+                    license = LicenseType.AddBarcode;
                     break;
                 case "Cloud OCR":
-                    returnInt = LicenseType.CicOCR;
+                    license = LicenseType.CicOCR;
                     break;
                 case "Email":
-                    returnInt = LicenseType.CicEmail;
+                    license = LicenseType.CicEmail;
                     break;
                 case "SharePoint":
                 case "sharepoint":
-                    returnInt = LicenseType.CicSharePoint;
+                    license = LicenseType.CicSharePoint;
                     break;
                 case "Advanced Barcode":
                 case "advbarcode":
-                    returnInt = LicenseType.AdvancedBarcode;
+                    license = LicenseType.AdvancedBarcode;
                     break;
                 case "Server":
                 case "server":
-                    returnInt = LicenseType.Server;
+                    license = LicenseType.Server;
                     break;
                 case "180 Day":
-                    returnInt = LicenseType.ExtendedDemo180Day;
+                    license = LicenseType.ExtendedDemo180Day;
                     break;
                 case "Extend Demo":
-                    returnInt = LicenseType.ExtendedDemo;
+                    license = LicenseType.ExtendedDemo;
                     break;
                 case "Retrieval":
                 case "search":
-                    returnInt = LicenseType.AdvancedRetrieval;
+                    license = LicenseType.AdvancedRetrieval;
                     break;
                 case "Upgrade to Basic":
-                    returnInt = LicenseType.BasicUpgrade;
+                    license = LicenseType.BasicUpgrade;
                     break;
                 case "ISIS Scanning":
                 case "isis":
-                    returnInt = LicenseType.ISIS;
+                    license = LicenseType.ISIS;
                     break;
                 case "SimpleCoversheet":
                 case "simplecoversheet":
-                    returnInt = LicenseType.InstasearchCreate;
+                    license = LicenseType.InstasearchCreate;
                     break;
                 case "SimpleView":
                 case "simpleview":
-                    returnInt = LicenseType.InstasearchView;
+                    license = LicenseType.InstasearchView;
                     break;
                 case "SimpleSend":
                 case "simplesend":
-                    returnInt = LicenseType.InstasearchSend;
+                    license = LicenseType.InstasearchSend;
                     break;
                 case "SimpleExport":
                 case "simpleexport":
-                    returnInt = LicenseType.BatchTools;
+                    license = LicenseType.BatchTools;
                     break;
                 case "SimpleQB":
                 case "simpleqb":
-                    returnInt = LicenseType.InstasearchQB;
+                    license = LicenseType.InstasearchQB;
                     break;
                 case "LoanImporter":
                 case "loanstacker":
-                    returnInt = LicenseType.InstasearchLoanStacker;
+                    license = LicenseType.InstasearchLoanStacker;
                     break;
                 case "Invalid":
-                    returnInt = LicenseType.Invalid;
+                    license = LicenseType.Invalid;
                     break;
                 case "Transferred":
-                    returnInt = LicenseType.Transferred;
+                    license = LicenseType.Transferred;
                     break;
                 case "Expired":
-                    returnInt = LicenseType.Expired;
+                    license = LicenseType.Expired;
                     break;
                 case "Trial":
-                    returnInt = LicenseType.Demo;
+                    license = LicenseType.Demo;
                     break;
                 case "Basic Concurrent":
-                    returnInt = LicenseType.UnlimitedBasicConcurrent;
+                    license = LicenseType.UnlimitedBasicConcurrent;
                     break;
                 case "OCR Concurrent":
-                    returnInt = LicenseType.UnlimitedOCRConcurrent;
+                    license = LicenseType.UnlimitedOCRConcurrent;
                     break;
                 case "Barcode Concurrent":
-                    returnInt = LicenseType.UnlimitedBarcodeConcurrent;
+                    license = LicenseType.UnlimitedBarcodeConcurrent;
                     break;
                 // "Full Concurrent" and "Pro Concurrent" both map to the same type, and
                 // LicenseString gives back "Pro Concurrent".
                 case "Full Concurrent":
-                    returnInt = LicenseType.UnlimitedProfessionalConcurrent;
+                    license = LicenseType.UnlimitedProfessionalConcurrent;
                     break;
                 case "Pro Concurrent":
-                    returnInt = LicenseType.UnlimitedProfessionalConcurrent;
+                    license = LicenseType.UnlimitedProfessionalConcurrent;
                     break;
                 case "Search Concurrent":
-                    returnInt = LicenseType.UnlimitedSearchConcurrent;
+                    license = LicenseType.UnlimitedSearchConcurrent;
                     break;
                 default:
-                    returnInt = LicenseType.Invalid;
+                    license = LicenseType.Invalid;
                     break;
             }
-            return returnInt;
+            return license;
         }
 
         /// <summary>
